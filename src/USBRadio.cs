@@ -178,9 +178,9 @@ namespace Radio
             CFTools.writeLog("USBRadio", "");
             System.Diagnostics.Debug.WriteLine("USBRadio.DLL - InitializeRadio()");
 
-            // This is set before the call so that, if HWInit throws, the flag stays true and the
-            // method reports success.
-            init = true;
+            // This is cleared before the call so that, if HWInit throws, the flag stays false and
+            // the method reports failure.
+            init = false;
             try
             {
                 init = HWInit();
@@ -219,10 +219,9 @@ namespace Radio
 
             try
             {
-                // ResumeRadio does not update init. After StandbyRadio has cleared init, tuning
-                // and muting stay disabled until InitializeRadio runs, and this method always
-                // returns true.
-                HWInit();
+                // init takes HWInit's result, so tuning and muting work again after StandbyRadio
+                // and this method reports whether the hardware came back.
+                init = HWInit();
             }
             catch (Exception ex)
             {
@@ -232,7 +231,7 @@ namespace Radio
                 CFTools.writeLog("USBRadio", "EXCEPTION THROWN resuming radio from standby.");
             }
 
-            return true;
+            return init;
         }
 
         public int SeekFreq(RADIO_DIRECTION searchDirection, int currentFreq)

@@ -88,6 +88,16 @@ namespace Radio.Tests
         }
 
         [Fact]
+        public void ResumeRadioAfterStandbyTunesAgain()
+        {
+            radio.TuneFreq(9810);
+            radio.StandbyRadio(9810);
+            Assert.True(radio.ResumeRadio(9810));
+            radio.TuneFreq(10170);
+            Assert.Equal(10170, radio.GetStation());
+        }
+
+        [Fact]
         public void ShutdownRadioMutesAndStopsTuning()
         {
             radio.TuneFreq(9810);
