@@ -217,6 +217,8 @@ namespace Radio
         public bool ResumeRadio(int currentFreq)
         {
 
+            // Cleared first so that, if HWInit throws, the method reports failure.
+            init = false;
             try
             {
                 // init takes HWInit's result, so tuning and muting work again after StandbyRadio
