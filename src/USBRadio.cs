@@ -19,52 +19,52 @@ namespace Radio
 
         const string usbradiodll = "USBRadio.dll"; 
 
-        [System.Runtime.InteropServices.DllImport("USBRadio.dll", EntryPoint = "FMTune")]
+        [System.Runtime.InteropServices.DllImport(usbradiodll, EntryPoint = "FMTune")]
         public static extern bool FMTune(int frequency);
 
-        [System.Runtime.InteropServices.DllImport("USBRadio.dll", EntryPoint = "GetCurrStation")]
+        [System.Runtime.InteropServices.DllImport(usbradiodll, EntryPoint = "GetCurrStation")]
         public static extern int GetCurrStation();
 
-        [System.Runtime.InteropServices.DllImport("USBRadio.dll", EntryPoint = "GetModuleName")]
+        [System.Runtime.InteropServices.DllImport(usbradiodll, EntryPoint = "GetModuleName")]
         public static extern System.Text.StringBuilder GetModuleName();
 
-        [System.Runtime.InteropServices.DllImport("USBRadio.dll", EntryPoint = "VB_GetRDSText")]
+        [System.Runtime.InteropServices.DllImport(usbradiodll, EntryPoint = "VB_GetRDSText")]
         public static extern bool VB_GetRDSText(System.Text.StringBuilder sRDSBuffer, ref short iRDSLength);
 
-        [System.Runtime.InteropServices.DllImport("USBRadio.dll", EntryPoint = "GetSignal")]
+        [System.Runtime.InteropServices.DllImport(usbradiodll, EntryPoint = "GetSignal")]
         public static extern byte GetSignal();
 
-        [System.Runtime.InteropServices.DllImport("USBRadio.dll", EntryPoint = "HWDeInit")]
+        [System.Runtime.InteropServices.DllImport(usbradiodll, EntryPoint = "HWDeInit")]
         public static extern bool HWDeInit();
 
-        [System.Runtime.InteropServices.DllImport("USBRadio.dll", EntryPoint = "HWInit")]
+        [System.Runtime.InteropServices.DllImport(usbradiodll, EntryPoint = "HWInit")]
         public static extern bool HWInit();
 
-        [System.Runtime.InteropServices.DllImport("USBRadio.dll", EntryPoint = "IsStereo")]
+        [System.Runtime.InteropServices.DllImport(usbradiodll, EntryPoint = "IsStereo")]
         public static extern bool IsStereo();
 
-        [System.Runtime.InteropServices.DllImport("USBRadio.dll", EntryPoint = "SeekStation")]
+        [System.Runtime.InteropServices.DllImport(usbradiodll, EntryPoint = "SeekStation")]
         public static extern Int64 SeekStation(bool SeekUp);
 
-        [System.Runtime.InteropServices.DllImport("USBRadio.dll", EntryPoint = "SetMute")]
+        [System.Runtime.InteropServices.DllImport(usbradiodll, EntryPoint = "SetMute")]
         public static extern void SetMute(bool mute);
 
-        [System.Runtime.InteropServices.DllImport("USBRadio.dll", EntryPoint = "SetVolume")]
+        [System.Runtime.InteropServices.DllImport(usbradiodll, EntryPoint = "SetVolume")]
         public static extern void SetVolume(int left, int right);
 
-        [System.Runtime.InteropServices.DllImport("USBRadio.dll", EntryPoint = "VB_GetModuleName")]
+        [System.Runtime.InteropServices.DllImport(usbradiodll, EntryPoint = "VB_GetModuleName")]
         public static extern bool VB_GetModuleName(System.Text.StringBuilder sNameBuffer, ref short iNameLength);
 
-        [System.Runtime.InteropServices.DllImport("USBRadio.dll", EntryPoint = "VB_GetRDSPS")]
+        [System.Runtime.InteropServices.DllImport(usbradiodll, EntryPoint = "VB_GetRDSPS")]
         public static extern bool VB_GetRDSPS(System.Text.StringBuilder sNameBuffer, ref short iNameLength);
 
-        [System.Runtime.InteropServices.DllImport("USBRadio.dll", EntryPoint = "VB_GetRadioRegisters")]
+        [System.Runtime.InteropServices.DllImport(usbradiodll, EntryPoint = "VB_GetRadioRegisters")]
         public static extern bool VB_GetRadioRegisters(System.Text.StringBuilder sRegBuffer, ref short iRegLength);
 
-        [System.Runtime.InteropServices.DllImport("USBRadio.dll", EntryPoint = "VB_GetRDSRegisters")]
+        [System.Runtime.InteropServices.DllImport(usbradiodll, EntryPoint = "VB_GetRDSRegisters")]
         public static extern bool VB_GetRDSRegisters(System.Text.StringBuilder sRegBuffer, ref short iRegLength);
 
-        [System.Runtime.InteropServices.DllImport("USBRadio.dll", EntryPoint = "VB_GetFrequency")]
+        [System.Runtime.InteropServices.DllImport(usbradiodll, EntryPoint = "VB_GetFrequency")]
         public static extern double VB_GetFrequency();
 
         #endregion
