@@ -153,11 +153,9 @@ namespace Radio
 
         public int GetStation()
         {
-            int station = -1;
-
             // Station is returned in the host's units, a tenth of the DLL's raw value. A raw 98100
             // becomes 9810, the same unit TuneFreq takes and SeekFreq returns.
-            station = (GetCurrStation() / 10);
+            int station = GetCurrStation() / 10;
 
             // This caches the MHz text that GetRDSInformation puts in front of its output. A raw
             // 98100 gives "98.1". It is only refreshed when GetStation is called, so the RDS text
@@ -370,7 +368,7 @@ namespace Radio
 	                    FMTune(Freq * 10);
 	                    // This reads back the frequency the hardware actually landed on, rather
 	                    // than echoing the request. The result is in host units again.
-	                    Freq = (Convert.ToInt32(GetCurrStation()/10));
+	                    Freq = GetCurrStation() / 10;
 	                    
 	                    System.Diagnostics.Debug.WriteLine("USBRadio.DLL - TuneFreq Tuned to " + Freq.ToString());
 
